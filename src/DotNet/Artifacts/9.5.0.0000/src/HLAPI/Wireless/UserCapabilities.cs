@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+
+namespace HLAPI.Wireless
+{
+    public struct UserCapabilities
+    {
+        private const int PRIME_NUMBER = 397;
+
+        public List<UserEncryptionMethod> SupportedEncryptionMethods { get; internal set; }
+        public List<UserAuthenticationMethod> SupportedAuthenticationMethods { get; internal set; }
+        public bool Equals(UserCapabilities other)
+        {
+            if (ReferenceEquals(null, other))
+            {
+                return false;
+            }
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
+            if (!ReferenceEquals(SupportedAuthenticationMethods, other.SupportedAuthenticationMethods))
+            {
+                if (SupportedAuthenticationMethods == null ^
+                    other.SupportedAuthenticationMethods == null)
+                {
+                    return false;
+                }
+                if (SupportedAuthenticationMethods.Count != other.SupportedAuthenticationMethods.Count)
+                {
+                    return false;
+                }
+                foreach (UserAuthenticationMethod element in other.SupportedAuthenticationMethods)
+                {
+                    if (!SupportedAuthenticationMethods.Contains(element))
+                    {
+                        return false;
+                    }
+                }
+            }
+            if (!ReferenceEquals(SupportedEncryptionMethods, other.SupportedEncryptionMethods))
+            {
+                if (SupportedEncryptionMethods == null ^ other.SupportedEncryptionMethods == null)
+                {
+                    return false;
+                }
+                if (SupportedEncryptionMethods.Count != other.SupportedEncryptionMethods.Count)
+                {
+                    return false;
+                }
+                foreach (UserEncryptionMethod element in other.SupportedEncryptionMethods)
+                {
+                    if (!SupportedEncryptionMethods.Contains(element))
+                    {
+                        return false;
+                    }
+                }
+            }
+
+            return true;
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int result =  SupportedAuthenticationMethods.GetHashCode();
+                result = (result*PRIME_NUMBER) ^ SupportedAuthenticationMethods.GetHashCode();
+
+                return result;
+            }
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (ReferenceEquals(null, obj))
+            {
+                return false;
+            }
+            if (ReferenceEquals(this, obj))
+            {
+                return true;
+            }
+            if (obj.GetType() != typeof (UserCapabilities))
+            {
+                return false;
+            }
+            return Equals((UserCapabilities) obj);
+        }
+
+        public static bool operator ==(UserCapabilities left, UserCapabilities right)
+        {
+            return Equals(left, right);
+        }
+
+
+        public static bool operator !=(UserCapabilities left, UserCapabilities right)
+        {
+            return !Equals(left, right);
+        }
+    }
+
+}
