@@ -1,10 +1,6 @@
 using System.Text;
 using System.Web;
 using System.Xml.Serialization;
-using HLAPI.Schema.Generated_Wsman_Client;
-using HLAPI.Implementation.WSManAPI;
-using HLAPI.Backbone.Helpers;
-using HLAPI.Backbone;
 
 namespace HLAPI.Implementation.EOI_Implementation
 {

@@ -122,7 +122,7 @@ namespace HLAPI.Wireless
                 && other.PSKPassphrase == PSKPassphrase
                 && Utils.ByteArrayCompare(other.PSKValue, PSKValue)
                 && other.KeyIndex == KeyIndex
-                && ReferenceEquals(other.Keys, Keys);
+                && (ReferenceEquals(other.Keys, Keys) || (other.Keys != null && Keys != null && other.Keys.SequenceEqual(Keys)));
         }
 
         public override int GetHashCode()
