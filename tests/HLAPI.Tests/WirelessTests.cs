@@ -95,6 +95,9 @@ namespace HLAPI.Tests
             Assert.True(new UserProfile("wep", new List<string> { "abcde" }, 0) != new UserProfile("wep", new List<string> { "abcdf" }, 0));
             Assert.True(new UserProfile("p", UserAuthenticationMethod.WPA_PSK, UserEncryptionMethod.TKIP, new byte[32])
                 == new UserProfile("p", UserAuthenticationMethod.WPA_PSK, UserEncryptionMethod.TKIP, new byte[32]));
+            Assert.Equal(new UserProfile("wep", new List<string> { "abcde" }, 0).GetHashCode(), new UserProfile("wep", new List<string> { "abcde" }, 0).GetHashCode());
+            Assert.Equal(new UserProfile("p", UserAuthenticationMethod.WPA_PSK, UserEncryptionMethod.TKIP, new byte[32]).GetHashCode(),
+                new UserProfile("p", UserAuthenticationMethod.WPA_PSK, UserEncryptionMethod.TKIP, new byte[32]).GetHashCode());
 
             X509Certificate2 client = SelfSigned("CN=client");
             Admin1XProfile first = new Admin1XProfile("corp", AdminEncryptionMethod.CCMP, Admin1XAuthenticationMethod.WPA2_IEEE8021x, "alice", client);
@@ -103,6 +106,8 @@ namespace HLAPI.Tests
             second.CACertificate = new CACertificate(Root, "radius", ServerCertificateNamesComparison.DomainSuffix);
             Assert.True(first == second);
             Assert.True(first.Equals((object)second));
+            first.UserCredential = second.UserCredential = null;
+            Assert.Equal(first.GetHashCode(), second.GetHashCode());
             second.IsPrimary = true;
             Assert.True(first != second);
             Assert.True(new CACertificate(Root) != new CACertificate(Root, "radius", ServerCertificateNamesComparison.FullName));
@@ -122,6 +127,11 @@ namespace HLAPI.Tests
             WirelessCapabilities all = new WirelessCapabilities { UserCapabilities = user, AdminCapabilities = admin, Admin1XCapabilities = admin1X };
             WirelessCapabilities same = new WirelessCapabilities { UserCapabilities = sameUser, AdminCapabilities = admin, Admin1XCapabilities = admin1X };
             Assert.True(all == same);
+            same.AdminCapabilities.SupportedEncryptionMethods = new List<AdminEncryptionMethod> { AdminEncryptionMethod.TKIP };
+            same.Admin1XCapabilities.SupportedPortTypes = new List<PortType> { PortType.Wireless };
+            Assert.Equal(all.GetHashCode(), same.GetHashCode());
+            sameUser.SupportedEncryptionMethods = new List<UserEncryptionMethod> { UserEncryptionMethod.TKIP };
+            Assert.NotEqual(user.GetHashCode(), sameUser.GetHashCode());
             admin1X.SupportedPortTypes = new List<PortType> { PortType.Wired };
             same.Admin1XCapabilities = admin1X;
             Assert.True(all != same);

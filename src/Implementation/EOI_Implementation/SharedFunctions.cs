@@ -11,7 +11,7 @@ namespace HLAPI.Implementation.EOI_Implementation
             System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
             byte[] result = new byte[16];
             byte[] appNameBytes = asciiEncoding.GetBytes(applicationName);
-            for (int i =0; i < appNameBytes.Length; i++)
+            for (int i =0; i < appNameBytes.Length && i < result.Length; i++)
             {
                 result[i] = appNameBytes[i];
             }

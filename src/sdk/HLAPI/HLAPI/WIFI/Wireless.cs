@@ -201,7 +201,7 @@ namespace HLAPI.Wireless
         {
             if (ReferenceEquals(null, obj)) return false;
             if (ReferenceEquals(this, obj)) return true;
-            if (obj.GetType() != typeof(Profile)) return false;
+            if (obj.GetType() != GetType()) return false;
             return Equals((Profile)obj);
         }
 

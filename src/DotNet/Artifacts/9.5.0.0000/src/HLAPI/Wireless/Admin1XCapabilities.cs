@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Intel.Manageability.Utils;
 
 namespace HLAPI.Wireless
 {
@@ -105,10 +106,10 @@ namespace HLAPI.Wireless
         {
             unchecked
             {
-                int result = SupportedAuthenticationMethods.GetHashCode();
-                result = (result*PRIME_NUMBER) ^ SupportedAuthenticationProtocols.GetHashCode();
-                result = (result*PRIME_NUMBER) ^ SupportedEncryptionMethods.GetHashCode();
-                result = (result*PRIME_NUMBER) ^ SupportedPortTypes.GetHashCode();
+                int result = Utils.ElementsHashCode(SupportedAuthenticationMethods);
+                result = (result*PRIME_NUMBER) ^ Utils.ElementsHashCode(SupportedAuthenticationProtocols);
+                result = (result*PRIME_NUMBER) ^ Utils.ElementsHashCode(SupportedEncryptionMethods);
+                result = (result*PRIME_NUMBER) ^ Utils.ElementsHashCode(SupportedPortTypes);
                 return result;
             }
         }

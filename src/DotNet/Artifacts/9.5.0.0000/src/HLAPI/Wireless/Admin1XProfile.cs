@@ -108,8 +108,8 @@ namespace HLAPI.Wireless
             result = (result * PRIME_NUMBER) ^ IsPrimary.GetHashCode();
             result = (result * PRIME_NUMBER) ^ ProfileName.GetHashCode();
             result = (result * PRIME_NUMBER) ^ (RoamingIdentity != null ? RoamingIdentity.GetHashCode() : 0);
-            result = (result * PRIME_NUMBER) ^ SSID.GetHashCode();
-            result = (result * PRIME_NUMBER) ^ UserCredential.GetHashCode();
+            result = (result * PRIME_NUMBER) ^ (SSID != null ? SSID.GetHashCode() : 0);
+            result = (result * PRIME_NUMBER) ^ (UserCredential != null ? UserCredential.GetHashCode() : 0);
             return result;
         }       
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Intel.Manageability.Utils;
 
 namespace HLAPI.Wireless
 {
@@ -65,8 +66,8 @@ namespace HLAPI.Wireless
         {
             unchecked
             {
-                int result = SupportedAuthenticationMethods.GetHashCode();
-                result = (result*PRIME_NUMBER) ^ SupportedEncryptionMethods.GetHashCode();
+                int result = Utils.ElementsHashCode(SupportedAuthenticationMethods);
+                result = (result*PRIME_NUMBER) ^ Utils.ElementsHashCode(SupportedEncryptionMethods);
                 return result;
             }
         }

@@ -131,13 +131,13 @@ namespace HLAPI.Wireless
             {
                 int result = AuthenticationMethod.GetHashCode();
                 result = (result*397) ^ EncryptionMethod.GetHashCode();
-                result = (result * 397) ^ (Keys != null ? Keys.GetHashCode() : 0);
+                result = (result * 397) ^ Utils.ElementsHashCode(Keys);
                 result = (result * 397) ^ KeyIndex.GetHashCode();
                 result = (result*397) ^ ProfileName.GetHashCode();
-                result = (result*397) ^ SSID.GetHashCode();
+                result = (result*397) ^ (SSID != null ? SSID.GetHashCode() : 0);
                 result = (result * 397) ^ (PSKPassphrase != null ? PSKPassphrase.GetHashCode() : 0);
-                result = (result * 397) ^ (PSKValue != null ? PSKValue.GetHashCode() : 0);
-                result = (result*397) ^ SSID.GetHashCode();
+                result = (result * 397) ^ Utils.ElementsHashCode(PSKValue);
+                result = (result*397) ^ (SSID != null ? SSID.GetHashCode() : 0);
                 return result;
             }
         }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Intel.Manageability.Utils
 {
@@ -24,6 +26,21 @@ namespace Intel.Manageability.Utils
                 }
             }
             return true;
+        }
+
+        /// <summary>Hashes the distinct elements of a list whatever their order, as the wireless types compare their lists</summary>
+        /// <returns>0 for a null list</returns>
+        public static int ElementsHashCode<T>(IEnumerable<T> elements)
+        {
+            int result = 0;
+            if (elements != null)
+            {
+                foreach (T element in elements.Distinct())
+                {
+                    result ^= element != null ? element.GetHashCode() : 0;
+                }
+            }
+            return result;
         }
 
         /// <summary>Compares two dotted numeric versions part by part, a missing part counting as 0</summary>
