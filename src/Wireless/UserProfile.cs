@@ -66,7 +66,7 @@ namespace HLAPI.Wireless
             internal set
             {
                 if (value != null && 
-                   ( ((uint?)value < 0) || ((uint?)value > 3)))
+                   ( (value < 0) || (value > 3)))
                 {
                     throw new ManageabilityIllegalInputException("KeyIndex \"" + value + "\" is not valid. KeyIndex shall contain the index of the active key in the Keys array property. Valid KeyIndex value 0-3 range");
                 }
@@ -130,14 +130,14 @@ namespace HLAPI.Wireless
             unchecked
             {
                 int result = AuthenticationMethod.GetHashCode();
-                result = (result*397) ^ EncryptionMethod.GetHashCode();
-                result = (result * 397) ^ Utils.ElementsHashCode(Keys);
-                result = (result * 397) ^ KeyIndex.GetHashCode();
-                result = (result*397) ^ ProfileName.GetHashCode();
-                result = (result*397) ^ (SSID != null ? SSID.GetHashCode() : 0);
-                result = (result * 397) ^ (PSKPassphrase != null ? PSKPassphrase.GetHashCode() : 0);
-                result = (result * 397) ^ Utils.ElementsHashCode(PSKValue);
-                result = (result*397) ^ (SSID != null ? SSID.GetHashCode() : 0);
+                result = (result*PRIME_NUMBER) ^ EncryptionMethod.GetHashCode();
+                result = (result * PRIME_NUMBER) ^ Utils.ElementsHashCode(Keys);
+                result = (result * PRIME_NUMBER) ^ KeyIndex.GetHashCode();
+                result = (result*PRIME_NUMBER) ^ ProfileName.GetHashCode();
+                result = (result*PRIME_NUMBER) ^ (SSID != null ? SSID.GetHashCode() : 0);
+                result = (result * PRIME_NUMBER) ^ (PSKPassphrase != null ? PSKPassphrase.GetHashCode() : 0);
+                result = (result * PRIME_NUMBER) ^ Utils.ElementsHashCode(PSKValue);
+                result = (result*PRIME_NUMBER) ^ (SSID != null ? SSID.GetHashCode() : 0);
                 return result;
             }
         }
