@@ -77,7 +77,7 @@ namespace HLAPI.Wireless
 
         private const int PRIME_NUMBER = 397;
 
-        private const string VALID_PROFILE_NAME = @"[\\/:*?<>|""]+";
+        private const string INVALID_PROFILE_NAME = @"[\\/:*?<>|""]+";
         private const string INVALID_SSID_START = "^[ !#;]+";
         private const string INVALID_SSID = "[\\?\"\\$\\[\\\\\\]\\+]+";
 
@@ -136,7 +136,7 @@ namespace HLAPI.Wireless
                 {
                     throw new ManageabilityIllegalInputException("ProfileName's max length is 32 characters");
                 }
-                if (Regex.IsMatch(value, VALID_PROFILE_NAME))
+                if (Regex.IsMatch(value, INVALID_PROFILE_NAME))
                 {
                     throw new ManageabilityIllegalInputException("ProfileName /" + value + " is not valid. ProfileName cannot contain these characters: \\ / : * ? < > | or \"");
                 }
