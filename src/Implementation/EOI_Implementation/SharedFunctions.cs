@@ -1,6 +1,4 @@
 using System.Text;
-using System.Web;
-using System.Xml.Serialization;
 
 namespace HLAPI.Implementation.EOI_Implementation
 {
@@ -8,7 +6,7 @@ namespace HLAPI.Implementation.EOI_Implementation
     {
         protected static byte[] ConvertApplicationNameToByteArray(string applicationName)
         {
-            System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
+            ASCIIEncoding asciiEncoding = new ASCIIEncoding();
             byte[] result = new byte[16];
             byte[] appNameBytes = asciiEncoding.GetBytes(applicationName);
             for (int i =0; i < appNameBytes.Length && i < result.Length; i++)
