@@ -60,17 +60,9 @@ namespace Intel.Manageability.SystemDefense
         {
             unchecked
             {
-                int filtersHash = 0;
-                if (Filters != null)
-                {
-                    foreach (UserFilter element in Filters)
-                    {
-                        filtersHash += element.GetHashCode();
-                    }
-                }
                 int result = Name != null ? Name.GetHashCode() : 0;
                 result = (result * PRIME_NUMBER) ^ antiSpoofingSupport.GetHashCode();
-                result = (result * PRIME_NUMBER) ^ filtersHash;
+                result = (result * PRIME_NUMBER) ^ Utils.Utils.ElementsHashCode(Filters);
                 return result;
             }
         }

@@ -28,7 +28,7 @@ namespace Intel.Manageability.Utils
             return true;
         }
 
-        /// <summary>Hashes the distinct elements of a list whatever their order, as the wireless types compare their lists</summary>
+        /// <summary>Hashes the distinct elements of a list whatever their order, as the types that hold lists compare them</summary>
         /// <returns>0 for a null list</returns>
         public static int ElementsHashCode<T>(IEnumerable<T> elements)
         {
